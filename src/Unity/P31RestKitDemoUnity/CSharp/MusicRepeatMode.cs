@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum MusicRepeatMode
+{
+	Default , None , One , All
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum MusicShuffleMode
+{
+	Default , Off , Songs , Albums
+}
