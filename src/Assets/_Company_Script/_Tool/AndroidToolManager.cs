@@ -151,6 +151,7 @@ public class AndroidToolManager : MonoBehaviour {
 		}
 		//---------------取得album圖片集---------------
 		SongLibrary.AlbumLib.Clear();
+		SongLibrary.AlbumLibSongCount.Clear();
 		
 		for(int i=0;i<Album.Count;i++)
 		{
@@ -234,6 +235,9 @@ public class AndroidToolManager : MonoBehaviour {
 		}
 		//---------------取得album圖片集---------------
 		SongLibrary.AlbumLib.Clear();
+		SongLibrary.AlbumLibSongCount.Clear();
+		SongLibrary.AlbumLibTexture.Clear();
+		SongLibrary.GetAlbumLibTexture.Clear();
 		
 		for(int i=0;i<Album.Count;i++)
 		{
