@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Threading;
 using StbImageSharp;
@@ -20,9 +21,19 @@ namespace UnityEngine
 	}
 
 	public class GameObject : Object {
+		delegate void SendMessageCallback(string gameObject, string methodName, string message);
+		static readonly SendMessageCallback NativeSendMessage = com.unity3d.player.UnityPlayer.UnitySendMessage;
+		[DllImport("__Internal")] static extern void UnityRegisterSendMessage(SendMessageCallback callback);
+
 		static readonly List<GameObject> All = new List<GameObject>();
 		readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
 		public string name;
+
+		//原生外掛的UnitySendMessage交給GameObject.Find(...).SendMessage
+		static GameObject()
+		{
+			UnityRegisterSendMessage(NativeSendMessage);
+		}
 
 		public GameObject(string name)
 		{
