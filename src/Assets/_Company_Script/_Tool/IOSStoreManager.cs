@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Runtime.InteropServices;
 
 
 public class IOSStoreManager : MonoBehaviour {
@@ -47,12 +48,19 @@ public class IOSStoreManager : MonoBehaviour {
  		DontDestroyOnLoad(this.gameObject);
 	}
 	
+	//原生商店(商品編號以"|"組合)
+	[DllImport("__Internal")] private static extern void Store_Init(string ProductIds);
+	[DllImport("__Internal")] private static extern void Store_ProductInit(string ProductIds);
+	[DllImport("__Internal")] private static extern void Store_PaymentRequest(string ProductId);
+	[DllImport("__Internal")] private static extern void Store_Restore();
+	
 	/// <summary>
 	/// 通知狀態管理器(交易物件)
 	/// </summary>
 	/// <param name="InputProductIds">商品編號的陣列</param>
 	public void _StoreInit(string[] InputProductIds)
 	{
+		Store_Init(StringCombo(InputProductIds));
 	}
 
 	/// <summary>
@@ -61,7 +69,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputProductIds">商品編號的List</param>
 	public  void _StoreInit(List<string> InputProductIds)
 	{
-		
+		Store_Init(StringCombo(InputProductIds));
 	}
 
 	/// <summary>
@@ -70,7 +78,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputProductIds">商品編號的陣列</param>
 	public  void _ProductInit(string[] InputProductIds)
 	{
-		
+		Store_ProductInit(StringCombo(InputProductIds));
 	}
 	
 	/// <summary>
@@ -79,6 +87,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputProductIds">商品編號的List</param>
 	public  void _ProductInit(List<string> InputProductIds)
 	{
+		Store_ProductInit(StringCombo(InputProductIds));
 	}
 	
 	/// <summary>
@@ -87,7 +96,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputProductId">Input product identifier.</param>
 	public  void _PaymentRequest(string InputProductId)
 	{
-		
+		Store_PaymentRequest(InputProductId);
 	}
 
 	/// <summary>
@@ -95,6 +104,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// </summary>
 	public  void _Restore()
 	{
+		Store_Restore();
 	}
 
 	//接收(顯示或讀取外部驗證出錯誤問題)
@@ -258,7 +268,7 @@ public class IOSStoreManager : MonoBehaviour {
 					//切割第一條字串
 					string Date=string.Empty;
 					
-					for(int i=0;i<InputStr.Length;i++)
+					for(int i=0;i<=InputStr.Length;i++)
 					{
 						if(OldStr.Length>0)
 						{
@@ -315,7 +325,7 @@ public class IOSStoreManager : MonoBehaviour {
 					//切割第一條字串
 					string Date=string.Empty;
 					
-					for(int i=0;i<InputStr.Length;i++)
+					for(int i=0;i<=InputStr.Length;i++)
 					{
 						if(OldStr.Length>0)
 						{
@@ -386,7 +396,7 @@ public class IOSStoreManager : MonoBehaviour {
 					//切割第一條字串
 					string Date=string.Empty;
 					
-					for(int i=0;i<InputStr.Length;i++)
+					for(int i=0;i<=InputStr.Length;i++)
 					{
 						if(OldStr.Length>0)
 						{
