@@ -190,7 +190,8 @@ namespace UnityEngine
 
 		public static void Save()
 		{
-			File.WriteAllText(file, JsonSerializer.Serialize(Current));
+			Store current = Current;
+			File.WriteAllText(file, JsonSerializer.Serialize(current));
 		}
 	}
 
