@@ -21,9 +21,9 @@ public class MusicLibraryActivity {
 		get { return File.ReadLines(listPath).Where(line => line.Length > 0).Select(line => line.Split('\t')).ToArray(); }
 	}
 
-	string[] Albums
+	static string[] Albums(string[][] songs)
 	{
-		get { return Songs.Select(song => song[0]).Where(album => album.Length > 0).Distinct().ToArray(); }
+		return songs.Select(song => song[0]).Where(album => album.Length > 0).Distinct().ToArray();
 	}
 
 	void Send(string methodName, string message)
@@ -49,7 +49,7 @@ public class MusicLibraryActivity {
 
 	public int getAlbumCount()
 	{
-		return Albums.Length;
+		return Albums(Songs).Length;
 	}
 
 	public int getSongCount_Album(int album)
@@ -60,9 +60,10 @@ public class MusicLibraryActivity {
 	//專輯的歌曲,沒有該專輯時送出ExceptionMessage
 	string[][] AlbumSongs(int album)
 	{
-		string[] albums = Albums;
+		string[][] songs = Songs;
+		string[] albums = Albums(songs);
 		if (album >= 0 && album < albums.Length)
-			return Songs.Where(song => song[0] == albums[album]).ToArray();
+			return songs.Where(song => song[0] == albums[album]).ToArray();
 		Send("ExceptionMessage", "No album " + album);
 		return new string[0][];
 	}
@@ -80,7 +81,7 @@ public class MusicLibraryActivity {
 		return float.Parse(song[5], CultureInfo.InvariantCulture);
 	}
 
-	public string[] getAlbumNameList_C(int start, int end) { return Range(Albums, start, end, album => album); }
+	public string[] getAlbumNameList_C(int start, int end) { return Range(Albums(Songs), start, end, album => album); }
 	public string[] getAlbumList_Album_C(int album, int start, int end) { return Range(AlbumSongs(album), start, end, song => song[0]); }
 	public string[] getTitleList_Album_C(int album, int start, int end) { return Range(AlbumSongs(album), start, end, song => song[1]); }
 	public string[] getArtistList_Album_C(int album, int start, int end) { return Range(AlbumSongs(album), start, end, song => song[2]); }

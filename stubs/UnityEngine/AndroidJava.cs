@@ -32,12 +32,10 @@ namespace UnityEngine
 
 		object Invoke(string methodName, object[] args)
 		{
-			foreach (MethodInfo method in type.GetMethods())
-			{
-				if (method.Name == methodName && method.GetParameters().Length == args.Length)
-					return method.Invoke(target, args);
-			}
-			throw new MissingMethodException(type.FullName, methodName);
+			MethodInfo method = GameObject.FindMethod(type, methodName, args.Length);
+			if (method == null)
+				throw new MissingMethodException(type.FullName, methodName);
+			return method.Invoke(target, args);
 		}
 
 		//Java物件以AndroidJavaObject包裝

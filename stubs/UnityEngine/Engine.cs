@@ -63,14 +63,14 @@ namespace UnityEngine
 
 		static void Invoke(MonoBehaviour component, string methodName, params object[] args)
 		{
-			foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-			{
-				if (method.Name == methodName && method.GetParameters().Length == args.Length)
-				{
-					method.Invoke(component, args);
-					return;
-				}
-			}
+			FindMethod(component.GetType(), methodName, args.Length)?.Invoke(component, args);
+		}
+
+		//依名稱與參數數量找方法(含非公開的),如同Unity的訊息與JNI呼叫
+		internal static MethodInfo FindMethod(Type type, string methodName, int arity)
+		{
+			return Array.Find(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic),
+				method => method.Name == methodName && method.GetParameters().Length == arity);
 		}
 	}
 

@@ -92,11 +92,11 @@ static int Load(Player *p, const char *path)
 	size = fread(wav, 1, size, f);
 	fclose(f);
 	unsigned format = 0, channels = 0, bits = 0;
-	unsigned long rate = 0, dataSize = 0;
+	unsigned long rate = 0, dataSize = 0, length = 0;
 	unsigned char *data = NULL;
 	if (size >= 12 && !memcmp(wav, "RIFF", 4) && !memcmp(wav + 8, "WAVE", 4)) {
-		for (long at = 12; at + 8 <= size; at += 8 + Read32(wav + at + 4) + (Read32(wav + at + 4) & 1)) {
-			unsigned long length = Read32(wav + at + 4);
+		for (long at = 12; at + 8 <= size; at += 8 + length + (length & 1)) {
+			length = Read32(wav + at + 4);
 			if (!memcmp(wav + at, "fmt ", 4) && length >= 16 && at + 24 <= size) {
 				format = Read16(wav + at + 8);
 				channels = Read16(wav + at + 10);
