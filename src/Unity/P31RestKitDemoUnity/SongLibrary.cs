@@ -131,7 +131,7 @@ public class SongLibrary : MonoBehaviour {
 
 	#region 讀取/寫入
 	
-	public static int AddAlbum(string AlbumName , byte[] albumPicDate)
+	public static int AddAlbum(string AlbumName , byte[] albumPicData)
 	{
 		int returnValue = 0;
 		
@@ -144,12 +144,12 @@ public class SongLibrary : MonoBehaviour {
 				//新增專輯
 				bool SaveOk = false;
 				
-				if (albumPicDate != null && albumPicDate.Length > 0)
+				if (albumPicData != null && albumPicData.Length > 0)
 				{
 					try
 					{
 						Texture2D picone = new Texture2D(128, 128);
-						picone.LoadImage(albumPicDate);//jpg
+						picone.LoadImage(albumPicData);//jpg
 						
 						SaveOk = SaveAlbumPicture( AlbumNameList.Count ,  picone );
 						
@@ -185,18 +185,18 @@ public class SongLibrary : MonoBehaviour {
 			{
 				if (index < AlbumPictureList.Count)
 				{
-					if (albumPicDate == null )
+					if (albumPicData == null )
 					{
 						returnValue = 0;
 					}else
 					{
-						if (AlbumPictureList[index] || albumPicDate.Length <= 0)//是否已存在圖片
+						if (AlbumPictureList[index] || albumPicData.Length <= 0)//是否已存在圖片
 						{
 							returnValue = 0;
 						}else
 						{
 							Texture2D picone = new Texture2D(128, 128);
-							picone.LoadImage(albumPicDate);
+							picone.LoadImage(albumPicData);
 							
 							if (SaveAlbumPicture( index , picone ))
 							{
@@ -227,7 +227,7 @@ public class SongLibrary : MonoBehaviour {
 		
 	}
 	
-	public static int AddAlbum2(string AlbumName , byte[] albumPicDate)
+	public static int AddAlbum2(string AlbumName , byte[] albumPicData)
 	{
 		int returnValue = 0;
 		
@@ -240,12 +240,12 @@ public class SongLibrary : MonoBehaviour {
 				//新增專輯
 				bool SaveOk = false;
 				
-				if (albumPicDate != null && albumPicDate.Length > 0)
+				if (albumPicData != null && albumPicData.Length > 0)
 				{
 					try
 					{
 						Texture2D picone = new Texture2D(128, 128);
-						picone.LoadImage(albumPicDate);//jpg
+						picone.LoadImage(albumPicData);//jpg
 						
 						AlbumTextures.Add (picone);
 						SaveOk = true;
@@ -274,18 +274,18 @@ public class SongLibrary : MonoBehaviour {
 			{
 				if (index < AlbumPictureList.Count)
 				{
-					if (albumPicDate == null )
+					if (albumPicData == null )
 					{
 						returnValue = 0;
 					}else
 					{
-						if (AlbumPictureList[index] || albumPicDate.Length <= 0)//是否已存在圖片
+						if (AlbumPictureList[index] || albumPicData.Length <= 0)//是否已存在圖片
 						{
 							returnValue = 0;
 						}else
 						{
 							Texture2D picone = new Texture2D(128, 128);
-							picone.LoadImage(albumPicDate);
+							picone.LoadImage(albumPicData);
 							
 							if (index < AlbumTextures.Count)
 							{

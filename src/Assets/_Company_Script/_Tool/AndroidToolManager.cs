@@ -57,10 +57,8 @@ public class AndroidToolManager : MonoBehaviour {
 	public void HelloWorld()
 	{	
 		object[] obj = new object[2];  
-		string a ="Hello";
-		string w = "World";
-    	obj[0] =a; 
-    	obj[1] =w;
+    	obj[0] ="Hello"; 
+    	obj[1] ="World";
     	Android_Tool.Call("HelloWorld" , obj  );
 
 		
@@ -172,14 +170,14 @@ public class AndroidToolManager : MonoBehaviour {
 			//不存在專輯表時做處理
 			if (UseAlbumIndex==-1){
 				//取得專輯圖片資料(取前200*200個像素的圖片)
-				byte[] AlbumTextureDate=null;
-				AlbumTextureDate    =  Android_Tool.Call<byte[]>("getPhoto_Album", i );
-				yield return AlbumTextureDate;
-				if(AlbumTextureDate	!=	null)
+				byte[] AlbumTextureData=null;
+				AlbumTextureData    =  Android_Tool.Call<byte[]>("getPhoto_Album", i );
+				yield return AlbumTextureData;
+				if(AlbumTextureData	!=	null)
 				{
-					if(AlbumTextureDate.Length	>	0)
+					if(AlbumTextureData.Length	>	0)
 					{
-						SongLibrary.AddAlbum(Album[i], AlbumTextureDate);
+						SongLibrary.AddAlbum(Album[i], AlbumTextureData);
 					}else{
 						SongLibrary.AddAlbum(Album[i], null);
 					}
@@ -329,17 +327,17 @@ public class AndroidToolManager : MonoBehaviour {
 			if(SongLibrary.AlbumLibTexture[AlbumId]	==	null)
 			{
 				//取得專輯圖片資料(取前200*200個像素的圖片)
-				byte[] AlbumTextureDate=null;
-				AlbumTextureDate    =  Android_Tool.Call<byte[]>("getPhoto_Album_limit", AlbumId , 5 );
-				yield return AlbumTextureDate;
+				byte[] AlbumTextureData=null;
+				AlbumTextureData    =  Android_Tool.Call<byte[]>("getPhoto_Album_limit", AlbumId , 5 );
+				yield return AlbumTextureData;
 				Texture2D photoTex = new Texture2D(128, 128);
 				bool isGetAlbumPic=false;
-				if(AlbumTextureDate	!=	null)
+				if(AlbumTextureData	!=	null)
 				{
-					if(AlbumTextureDate.Length	>	0)
+					if(AlbumTextureData.Length	>	0)
 					{
 						try{
-							photoTex.LoadImage(AlbumTextureDate);
+							photoTex.LoadImage(AlbumTextureData);
 							isGetAlbumPic=true;
 						}catch (System.Exception)
 						{
@@ -367,17 +365,17 @@ public class AndroidToolManager : MonoBehaviour {
 					//過濾檔案格式(mp3&wav格式)
 					if(Extension=="mp3" || Extension=="wav"){
 						//建立SongTrack實體
-						SongTrack TrackDate	=	new SongTrack();
-						TrackDate.Album				=	Album[i];
-						TrackDate.Songname			=	Songname[i];
-						TrackDate.Artist			=	Artist[i];
-						TrackDate.Url				=	Url[i];
-						TrackDate.SongType			=	SongType[i];
-						TrackDate.SongTime			=	SongTime[i];
-						TrackDate.FileExtension		=	Extension;	
-						TrackDate.AlbumTextureId	=	AlbumId;//給予專輯ID
+						SongTrack TrackData	=	new SongTrack();
+						TrackData.Album				=	Album[i];
+						TrackData.Songname			=	Songname[i];
+						TrackData.Artist			=	Artist[i];
+						TrackData.Url				=	Url[i];
+						TrackData.SongType			=	SongType[i];
+						TrackData.SongTime			=	SongTime[i];
+						TrackData.FileExtension		=	Extension;	
+						TrackData.AlbumTextureId	=	AlbumId;//給予專輯ID
 						//加入歌曲列表
-						SongTracks.Add(TrackDate);
+						SongTracks.Add(TrackData);
 					}
 				}
 				
@@ -403,17 +401,17 @@ public class AndroidToolManager : MonoBehaviour {
 		if(SongLibrary.AlbumLibTexture[AlbumId]	==	null)
 		{
 			//取得專輯圖片資料(取前200*200個像素的圖片)
-			byte[] AlbumTextureDate=null;
-			AlbumTextureDate    =  Android_Tool.Call<byte[]>("getPhoto_Album_limit", AlbumId , 5 );
-			yield return AlbumTextureDate;
+			byte[] AlbumTextureData=null;
+			AlbumTextureData    =  Android_Tool.Call<byte[]>("getPhoto_Album_limit", AlbumId , 5 );
+			yield return AlbumTextureData;
 			Texture2D photoTex = new Texture2D(128, 128);
 			bool isGetAlbumPic=false;
-			if(AlbumTextureDate	!=	null)
+			if(AlbumTextureData	!=	null)
 			{
-				if(AlbumTextureDate.Length	>	0)
+				if(AlbumTextureData.Length	>	0)
 				{
 					try{
-						photoTex.LoadImage(AlbumTextureDate);
+						photoTex.LoadImage(AlbumTextureData);
 						isGetAlbumPic=true;
 					}catch (System.Exception)
 					{
@@ -476,52 +474,52 @@ public class AndroidToolManager : MonoBehaviour {
 						//過濾檔案格式(mp3&wav格式)
 						if(Extension=="mp3" || Extension=="wav"){
 							//建立SongTrack實體
-							SongTrack TrackDate	=	new SongTrack();
-							TrackDate.Album			=	Album[i];
-							TrackDate.Songname		=	Songname[i];
-							TrackDate.Artist		=	Artist[i];
-							TrackDate.Url			=	Url[i];
-							TrackDate.SongType		=	SongType[i];
-							TrackDate.SongTime		=	SongTime[i];
-							TrackDate.FileExtension	=	Extension;						
+							SongTrack TrackData	=	new SongTrack();
+							TrackData.Album			=	Album[i];
+							TrackData.Songname		=	Songname[i];
+							TrackData.Artist		=	Artist[i];
+							TrackData.Url			=	Url[i];
+							TrackData.SongType		=	SongType[i];
+							TrackData.SongTime		=	SongTime[i];
+							TrackData.FileExtension	=	Extension;						
 							//判斷是否有相同專輯,因為每次Pic的取得都會有延遲時間,為避免重複迴圈導致過久不使用的部分
 							int UseAlbumIndex=-2;
 							//判斷有無資料
-							if(TrackDate.Album==null){
+							if(TrackData.Album==null){
 								UseAlbumIndex=-2;
 							}
-							else if(TrackDate.Album.Length==0){
+							else if(TrackData.Album.Length==0){
 								UseAlbumIndex=-2;
 							}else{
-								UseAlbumIndex=SongLibrary.AlbumNameList.IndexOf(TrackDate.Album);
+								UseAlbumIndex=SongLibrary.AlbumNameList.IndexOf(TrackData.Album);
 							}
 							//判斷為不存在的專輯
 							if(UseAlbumIndex==-1)
 							{
 								//取得專輯圖片資料
-								byte[] AlbumTextureDate=null;
-								AlbumTextureDate    =  Android_Tool.Call<byte[]>("getPhoto", i );
-								yield return AlbumTextureDate;
-								if(AlbumTextureDate	!=	null)
+								byte[] AlbumTextureData=null;
+								AlbumTextureData    =  Android_Tool.Call<byte[]>("getPhoto", i );
+								yield return AlbumTextureData;
+								if(AlbumTextureData	!=	null)
 								{
-									if(AlbumTextureDate.Length	>	0)
+									if(AlbumTextureData.Length	>	0)
 									{
-										SongLibrary.AddAlbum(TrackDate.Album, AlbumTextureDate);
+										SongLibrary.AddAlbum(TrackData.Album, AlbumTextureData);
 									}else{
-										SongLibrary.AddAlbum(TrackDate.Album, null);
+										SongLibrary.AddAlbum(TrackData.Album, null);
 									}
 								}else{
-									SongLibrary.AddAlbum(TrackDate.Album, null);
+									SongLibrary.AddAlbum(TrackData.Album, null);
 								}
 								
 								//從給予圖片後設定ID
-								TrackDate.AlbumTextureId = SongLibrary.AlbumNameList.IndexOf(TrackDate.Album);
+								TrackData.AlbumTextureId = SongLibrary.AlbumNameList.IndexOf(TrackData.Album);
 							}else{
-								TrackDate.AlbumTextureId = UseAlbumIndex;
+								TrackData.AlbumTextureId = UseAlbumIndex;
 								
 							}
 							//加入歌曲列表
-							SongTracks.Add(TrackDate);
+							SongTracks.Add(TrackData);
 						}
 					}
 					
