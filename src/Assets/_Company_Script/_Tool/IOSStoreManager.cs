@@ -257,7 +257,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputStr">Input string.</param>
 	List<string> ParsingStrings(string InputStr)
 	{
-		List<string> ReturnDate= new List<string>();
+		List<string> ReturnData= new List<string>();
 		
 		if(InputStr.Length>0){
 			
@@ -266,33 +266,33 @@ public class IOSStoreManager : MonoBehaviour {
 			{
 				if(OldStr.Length>0){
 					//切割第一條字串
-					string Date=string.Empty;
+					string Data=string.Empty;
 					
 					for(int i=0;i<=InputStr.Length;i++)
 					{
 						if(OldStr.Length>0)
 						{
 							//切割字串
-							string newdate = OldStr.Substring(0,1);
+							string newChar = OldStr.Substring(0,1);
 							//刪除字串並設定
 							OldStr= OldStr.Remove(0,1);
 							
 							//判斷是否為擋板
-							if(newdate !="|"){
+							if(newChar !="|"){
 								//累加字元
-								Date+=newdate;
+								Data+=newChar;
 							}else{
 								//增加到字串
-								if(Date.Length>0){
-									ReturnDate.Add(Date);
+								if(Data.Length>0){
+									ReturnData.Add(Data);
 								}
 								//離開
 								break;
 							}
 						}else{
 							//增加到字串
-							if(Date.Length>0){
-								ReturnDate.Add(Date);
+							if(Data.Length>0){
+								ReturnData.Add(Data);
 							}
 							break;
 						}
@@ -304,7 +304,7 @@ public class IOSStoreManager : MonoBehaviour {
 			
 		}
 				
-		return ReturnDate;
+		return ReturnData;
 	}
 	
 	/// <summary>
@@ -314,7 +314,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputStr">Input string.</param>
 	List<int> Parsingints(string InputStr)
 	{
-		List<int> ReturnDate= new List<int>();
+		List<int> ReturnData= new List<int>();
 		
 		if(InputStr.Length>0){
 			
@@ -323,31 +323,31 @@ public class IOSStoreManager : MonoBehaviour {
 			{
 				if(OldStr.Length>0){
 					//切割第一條字串
-					string Date=string.Empty;
+					string Data=string.Empty;
 					
 					for(int i=0;i<=InputStr.Length;i++)
 					{
 						if(OldStr.Length>0)
 						{
 							//切割字串
-							string newdate = OldStr.Substring(0,1);
+							string newChar = OldStr.Substring(0,1);
 							//刪除字串並設定
 							OldStr= OldStr.Remove(0,1);
 							
 							//判斷是否為擋板
-							if(newdate !="|"){
+							if(newChar !="|"){
 								//累加字元
-								Date+=newdate;
+								Data+=newChar;
 							}else{
 								//增加到字串
-								if(Date.Length>0){
+								if(Data.Length>0){
 									
 									int ints;
-									bool OK=Int32.TryParse(Date,out ints);
+									bool OK=Int32.TryParse(Data,out ints);
 									if(OK){
-										ReturnDate.Add(ints);
+										ReturnData.Add(ints);
 									}else{
-										ReturnDate.Add(-1);
+										ReturnData.Add(-1);
 									}
 								}
 								//離開
@@ -355,14 +355,14 @@ public class IOSStoreManager : MonoBehaviour {
 							}
 						}else{
 							//增加到字串
-							if(Date.Length>0){
+							if(Data.Length>0){
 								
 								int ints;
-								bool OK=Int32.TryParse(Date,out ints);
+								bool OK=Int32.TryParse(Data,out ints);
 								if(OK){
-									ReturnDate.Add(ints);
+									ReturnData.Add(ints);
 								}else{
-									ReturnDate.Add(-1);
+									ReturnData.Add(-1);
 								}
 							}
 							break;
@@ -375,7 +375,7 @@ public class IOSStoreManager : MonoBehaviour {
 			
 		}
 				
-		return ReturnDate;
+		return ReturnData;
 	}
 
 	/// <summary>
@@ -385,7 +385,7 @@ public class IOSStoreManager : MonoBehaviour {
 	/// <param name="InputStr">Input string.</param>
 	List<bool> Parsingbools(string InputStr)
 	{
-		List<bool> ReturnDate= new List<bool>();
+		List<bool> ReturnData= new List<bool>();
 		
 		if(InputStr.Length>0){
 			
@@ -394,31 +394,31 @@ public class IOSStoreManager : MonoBehaviour {
 			{
 				if(OldStr.Length>0){
 					//切割第一條字串
-					string Date=string.Empty;
+					string Data=string.Empty;
 					
 					for(int i=0;i<=InputStr.Length;i++)
 					{
 						if(OldStr.Length>0)
 						{
 							//切割字串
-							string newdate = OldStr.Substring(0,1);
+							string newChar = OldStr.Substring(0,1);
 							//刪除字串並設定
 							OldStr= OldStr.Remove(0,1);
 							
 							//判斷是否為擋板
-							if(newdate !="|"){
+							if(newChar !="|"){
 								//累加字元
-								Date+=newdate;
+								Data+=newChar;
 							}else{
 								//增加到字串
-								if(Date.Length>0){
+								if(Data.Length>0){
 									
-									bool ints;
-									bool OK=bool.TryParse(Date,out ints);
+									bool bools;
+									bool OK=bool.TryParse(Data,out bools);
 									if(OK){
-										ReturnDate.Add(ints);
+										ReturnData.Add(bools);
 									}else{
-										ReturnDate.Add(false);
+										ReturnData.Add(false);
 									}
 								}
 								//離開
@@ -426,13 +426,13 @@ public class IOSStoreManager : MonoBehaviour {
 							}
 						}else{
 							//增加到字串
-							if(Date.Length>0){
-								bool ints;
-								bool OK=bool.TryParse(Date,out ints);
+							if(Data.Length>0){
+								bool bools;
+								bool OK=bool.TryParse(Data,out bools);
 								if(OK){
-									ReturnDate.Add(ints);
+									ReturnData.Add(bools);
 								}else{
-									ReturnDate.Add(false);
+									ReturnData.Add(false);
 								}
 							}
 							break;
@@ -445,7 +445,7 @@ public class IOSStoreManager : MonoBehaviour {
 			
 		}
 				
-		return ReturnDate;
+		return ReturnData;
 	}
 	
 	/// <summary>
